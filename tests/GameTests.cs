@@ -180,7 +180,8 @@ public class GameTests
     public void EatingCountsTheFoodAndRemovesItShortlyAfter()
     {
         Game();
-        while (State.currentFoodState == 0) Play("D");
+        Play("D*45");
+        Assert.Equal(1, State.currentFoodState);
         Assert.StartsWith("eat", Played.Last());
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Food").Length);
         Play("-*6");
