@@ -106,15 +106,13 @@ public static class Scenes
     {
         Make("Ground", "Ground", 15f, -0.5f, 50f, 1f, false);
         Make("GroundTrigger", "Untagged", 15f, 0f, 50f, 0.1f, true, typeof(groundManager));
-        // The followers' scripts run before the player's, so a relayed jump has lifted them off the
-        // ground trigger before crowdMover looks at it again.
-        for (int i = 1; i <= 2; i++)
-            Make("Creature" + i, "Creature", -1.5f * i, 1.5f, 1f, 1f, false, typeof(crowdMover), typeof(PolyNavAgent),
-                typeof(Rigidbody2D), typeof(Animator), typeof(SpriteRenderer)).GetComponent<PolyNavAgent>().stoppingDistance = 1f;
         var player = Make("Player", "Player", 0f, 0.5f, 1f, 1f, false, typeof(playerManager), typeof(Rigidbody2D), typeof(Animator), typeof(SpriteRenderer));
         // A jump stays under the camera's jump limit and lands before the followers do.
         player.GetComponent<Rigidbody2D>().gravityScale = 2f;
         Make("Leader", "Leader", 0f, 0.5f, 0f, 0f, false, typeof(Animator), typeof(SpriteRenderer)).transform.parent = player.transform;
+        for (int i = 1; i <= 2; i++)
+            Make("Creature" + i, "Creature", -1.5f * i, 1.5f, 1f, 1f, false, typeof(crowdMover), typeof(PolyNavAgent),
+                typeof(Rigidbody2D), typeof(Animator), typeof(SpriteRenderer)).GetComponent<PolyNavAgent>().stoppingDistance = 1f;
         Make("Camera", "MainCamera", 0f, 0f, 0f, 0f, false, typeof(cameraMover));
         Make("Food", "Food", 3f, 0.5f, 0.5f, 0.5f, true);
         Make("Food", "Food", 4f, 0.5f, 0.5f, 0.5f, true);

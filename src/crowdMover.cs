@@ -77,11 +77,13 @@ public class crowdMover : MonoBehaviour
     public void Jump()
     {
         // Gravity and mass go back to 1 so the upward force lifts the creature and it falls again.
-        // The next FixedUpdate then takes the airborne branch.
+        // The next FixedUpdate then takes the airborne branch, and it lands only when the ground trigger
+        // is entered again.
         body.gravityScale = 1;
         body.mass = 1;
         body.AddForce(Vector2.up * jumpForce);
         groundedBody = false;
+        isGrounded = false;
     }
 
     public void Glide()
@@ -91,6 +93,7 @@ public class crowdMover : MonoBehaviour
         // The glide force is twice the jump force, 600 against 300.
         body.AddForce(Vector2.up * glideForce);
         groundedBody = false;
+        isGrounded = false;
     }
 
     public void followTheLeaderAir()

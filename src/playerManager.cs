@@ -47,6 +47,7 @@ public class playerManager : MonoBehaviour
     public bool plantContact;
 
     private plantManager currentPlant;
+    private bool jumpPressed, glidePressed;
 
     public static playerManager instance = null;
     public GameObject leader;
@@ -88,6 +89,13 @@ public class playerManager : MonoBehaviour
         leader = GameObject.FindWithTag("Leader");
     }
 
+
+    // A key press shows for one frame only, so it is caught here and kept for the next physics step.
+    void Update()
+    {
+        jumpPressed |= Input.GetKeyDown(jump);
+        glidePressed |= Input.GetKeyDown(glide);
+    }
 
     void FixedUpdate()
     {
@@ -222,7 +230,7 @@ public class playerManager : MonoBehaviour
             }
     
         }
-        if ((Input.GetKeyDown(jump)) && (isGrounded == true)) //Normal Jump
+        if ((jumpPressed) && (isGrounded == true)) //Normal Jump
         {
             
                 leader.gameObject.GetComponent<Animator>().SetBool("idle", false);
@@ -241,7 +249,7 @@ public class playerManager : MonoBehaviour
         }
         // Each glide spends one energy unit and adds 0.1 pollution; energy 0.5 still allows a
         // glide and leaves -0.5.
-        if ((Input.GetKeyDown(glide)) && (isGrounded == true) && (energy > 0)) //Glide Jump
+        if ((glidePressed) && (isGrounded == true) && (energy > 0)) //Glide Jump
         {          
 
                 leader.gameObject.GetComponent<Animator>().SetBool("idle", false);
@@ -261,7 +269,7 @@ public class playerManager : MonoBehaviour
 
         }
 
-        else
+        else if (isGrounded && !Input.GetKey(moveRight) && !Input.GetKey(moveLeft))
         {
                     leader.gameObject.GetComponent<Animator>().SetBool("idle", true);
                     leader.gameObject.GetComponent<Animator>().SetBool("run", false);
@@ -269,6 +277,7 @@ public class playerManager : MonoBehaviour
             
 
         }
+        jumpPressed = glidePressed = false;
 
         GroundCheck();
     }

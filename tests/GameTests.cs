@@ -75,6 +75,7 @@ public class GameTests
     static GameObject[] Followers => GameObject.FindGameObjectsWithTag("Creature");
     static IEnumerable<string> Played => soundManager.instance.GetComponent<AudioSource>().played.Select(c => c.name);
     static gameStateManager State => gameStateManager.instance;
+    static Animator Leader => Player.leader.GetComponent<Animator>();
 
     static void Play(params string[] steps)
     {
@@ -95,6 +96,7 @@ public class GameTests
         Play("D*20");
         Assert.Equal(1f, At.x, 3);
         Assert.False(Player.leader.GetComponent<SpriteRenderer>().flipX);
+        Assert.True(Leader.GetBool("run"));
         Play("Q*10");
         Assert.Equal(0.5f, At.x, 3);
         Assert.True(Player.leader.GetComponent<SpriteRenderer>().flipX);
@@ -112,15 +114,19 @@ public class GameTests
     public void JumpLiftsThePlayerAndTheFollowersOneStepLater()
     {
         Game();
-        Play("E");
+        // The press is caught in its frame and read on the next physics step.
+        Play("E", "-");
         Assert.True(At.y > 0.5f);
         Assert.Equal("jump1", Played.Last());
+        Assert.True(Leader.GetBool("jump"));
         Assert.All(Followers, f => Assert.True(f.GetComponent<crowdMover>().groundedBody));
         Play("-");
         Assert.All(Followers, f => Assert.True(f.GetComponent<Rigidbody2D>().velocity.y > 0f));
         Play("-*60");
         Assert.True(Player.isGrounded);
         Assert.Equal(0.5f, At.y, 3);
+        Assert.True(Leader.GetBool("idle"));
+        Assert.All(Followers, f => Assert.True(f.transform.position.y == 0.5f && f.GetComponent<crowdMover>().groundedBody));
     }
 
     [Fact]
@@ -128,7 +134,7 @@ public class GameTests
     {
         Game();
         Player.energy = 1f;
-        Play("Space");
+        Play("Space", "-");
         Assert.Equal(0f, Player.energy);
         Assert.Equal(0.1f, State.currentPollutionState, 3);
         Assert.Equal("jump2", Played.Last());
@@ -142,7 +148,7 @@ public class GameTests
     {
         Game();
         Player.energy = 5f;
-        Play("E", "-", "E", "-", "Space");
+        Play("E", "-", "E", "-", "Space", "-");
         Assert.Single(Played, "jump1");
         Assert.Equal(5f, Player.energy);
     }
