@@ -157,7 +157,7 @@ public class GameTests
     public void NoGlideOnceEnergyIsSpent()
     {
         Game();
-        Play("Space");
+        Play("Space", "-");
         Assert.True(Player.isGrounded);
         Assert.Empty(Played);
         Assert.Equal(0f, State.currentPollutionState);
